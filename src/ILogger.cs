@@ -1,0 +1,7 @@
+namespace GloryBridge
+{
+    public interface ILogger
+    {
+        void Log(string mensaje);
+    }
+}
