@@ -10,6 +10,7 @@ using System.Data.Odbc;
 using System.Reflection;
 using System.Collections;
 using System.Globalization;
+using System.Text;
 using System.Dynamic;
 using System.Windows.Forms;
 
@@ -27,6 +28,14 @@ namespace GloryBridge
         public static string Traduce(this string texto)
         {
             return texto;
+        }
+
+        /// <summary>
+        /// Passes the text through UTF-8, so it reaches the terminal as it is.
+        /// </summary>
+        public static string ToUtf8(this string texto)
+        {
+            return Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(texto));
         }
 
         /// <summary>
@@ -102,9 +111,8 @@ namespace GloryBridge
         }
 
         /// <summary>
-        /// Floating values are rounded and formatted before parsing, so 2.6 becomes "3"; under the
-        /// current culture's group separator, 1234.0 becomes "1,234", which int.TryParse rejects
-        /// and the default is returned.
+        /// Floating values are rounded and formatted without group separators before parsing, so
+        /// 2.6 becomes "3" and 1234.0 becomes "1234".
         /// </summary>
         public static int ToInt(this object obj, int valorPorDefecto = 0)
         {
@@ -114,11 +122,11 @@ namespace GloryBridge
             int resultado;
             string numero = obj.ToString();
             if (obj is decimal)
-                numero = ((decimal)obj).ToString("N0");
+                numero = ((decimal)obj).ToString("F0");
             if (obj is double)
-                numero = ((double)obj).ToString("N0");
+                numero = ((double)obj).ToString("F0");
             if (obj is float)
-                numero = ((float)obj).ToString("N0");
+                numero = ((float)obj).ToString("F0");
 
             if (!(int.TryParse(numero, out resultado)))
                 resultado = valorPorDefecto;

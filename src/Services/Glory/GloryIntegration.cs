@@ -315,6 +315,7 @@ namespace GloryBridge.Services.Glory
                 // gloryIsMakingPayment are set. This way the first poll never sees the previous
                 // ticket's result.
                 this.changeResponse.Start();
+                refrescaImporteIntroducido();
 
                 return paymentResult;
             }
@@ -446,9 +447,9 @@ namespace GloryBridge.Services.Glory
             this.paymentResult.importeIntroducido = convertAmountFromGlory(totalValue);
             this.paymentResult.importeCambio = convertAmountFromGlory(paymentInput);
             decimal importeTotal = (decimal)response.Amount / 100;
-            // Remaining amount = total - inserted - change. For example, a 10.00 charge with 20.00
+            // Remaining amount = total - inserted + change. For example, a 10.00 charge with 20.00
             // inserted and 10.00 change gives 0.
-            this.paymentResult.importeNecesarioCompletarOperacion = importeTotal - this.paymentResult.importeIntroducido - this.paymentResult.importeCambio;
+            this.paymentResult.importeNecesarioCompletarOperacion = importeTotal - this.paymentResult.importeIntroducido + this.paymentResult.importeCambio;
 
             if (response.result < 0)
             {
