@@ -81,11 +81,18 @@ namespace Nancy.Hosting.Self
                 respuesta = new Response { StatusCode = HttpStatusCode.InternalServerError, Contents = e.Message };
             }
             byte[] datos = Encoding.UTF8.GetBytes(respuesta.Contents);
-            contexto.Response.StatusCode = (int)respuesta.StatusCode;
-            contexto.Response.ContentType = respuesta.ContentType + "; charset=utf-8";
-            contexto.Response.ContentLength64 = datos.Length;
-            contexto.Response.OutputStream.Write(datos, 0, datos.Length);
-            contexto.Response.Close();
+            try
+            {
+                contexto.Response.StatusCode = (int)respuesta.StatusCode;
+                contexto.Response.ContentType = respuesta.ContentType + "; charset=utf-8";
+                contexto.Response.ContentLength64 = datos.Length;
+                contexto.Response.OutputStream.Write(datos, 0, datos.Length);
+                contexto.Response.Close();
+            }
+            catch (Exception)
+            {
+                // The client went away before the answer; the process goes on serving.
+            }
         }
 
         /// <summary>
