@@ -106,8 +106,7 @@ namespace FccInterfaceLib
                         if (cancelado || DateTime.Now >= limite)
                         {
                             // Hands back what was inserted.
-                            foreach (Denomination d in introducido)
-                                Buscar(stock, d.fv).Piece -= d.Piece;
+                            Retirar(introducido);
                             esperando = false;
                             response.result = 1;
                             response.Cash = Lista(Copia(introducido), Copia(introducido));
@@ -187,9 +186,14 @@ namespace FccInterfaceLib
             }
             if (importe != 0)
                 return null;
-            foreach (Denomination d in pagado)
-                Buscar(stock, d.fv).Piece -= d.Piece;
+            Retirar(pagado);
             return pagado;
+        }
+
+        private void Retirar(List<Denomination> piezas)
+        {
+            foreach (Denomination d in piezas)
+                Buscar(stock, d.fv).Piece -= d.Piece;
         }
 
         private static Denomination Buscar(List<Denomination> lista, int fv)
