@@ -82,5 +82,17 @@ namespace GloryBridge.Tests
                 ocupado.Stop();
             }
         }
+
+        [Fact]
+        public void Salir_para_el_servicio()
+        {
+            string url = "http://localhost:" + ApiTests.PuertoLibre();
+            Program.formMain = new FormMain();
+            Program.formMain.nancyHost = new NancyHost(new Uri(url));
+            Program.formMain.nancyHost.Start();
+            Assert.Equal("1.0", new HttpClient().GetStringAsync(url + "/Glory/version").Result);
+            ((ToolStripMenuItem)Program.formMain.MainMenuStrip.Items["mnuSalir"]).PerformClick();
+            Assert.Throws<AggregateException>(() => new HttpClient().GetStringAsync(url + "/Glory/version").Result);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -71,19 +72,19 @@ namespace GloryBridge.Tests
             Assert.False("falso".ToBoolean(true));
         }
 
+        /// <summary>
+        /// This test host has GloryBridge.exe loaded, so it counts as the copy already running.
+        /// </summary>
         [Fact]
-        public void ProcessChecker_ve_otro_proceso_del_mismo_nombre()
+        public void Una_segunda_copia_del_programa_sale_al_momento()
         {
-            Process otro = Process.Start("sleep", "30");
-            try
+            Process copia = Process.Start("mono", "\"" + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GloryBridge.exe") + "\" reg_current_user");
+            if (!copia.WaitForExit(10000))
             {
-                Assert.False(ProcessChecker.IsOnlyProcess("sleep"));
-                Assert.True(ProcessChecker.IsOnlyProcess("GloryBridgeNoExiste"));
+                copia.Kill();
+                Assert.Fail("La segunda copia sigue en marcha");
             }
-            finally
-            {
-                otro.Kill();
-            }
+            Assert.Equal(0, copia.ExitCode);
         }
     }
 }
