@@ -70,11 +70,16 @@ namespace GloryBridge
         public static Dictionary<string, object> ToDictionary<T>(this object obj)
         {
             Dictionary<string, object> dict = new Dictionary<string, object>();
-            // Any IDictionary that is not a Dictionary<string, object> passes this check but comes
-            // back as null from the cast below.
+            // A Dictionary<string, object> comes back as is; any other IDictionary is copied entry
+            // by entry, with its keys as text.
             if (obj is IDictionary)
             {
-                return obj as Dictionary<string, object>;
+                if (obj is Dictionary<string, object>)
+                    return obj as Dictionary<string, object>;
+                foreach (DictionaryEntry item in (IDictionary)obj)
+                {
+                    dict.Add(item.Key.ToString(), item.Value);
+                }
             }
             else if (obj is ExpandoObject)
             {
@@ -163,19 +168,19 @@ namespace GloryBridge
         }
 
         /// <summary>
-        /// The result always uses '.' as the separator because commas are swapped after formatting;
-        /// with a culture whose group separator is ',' this also turns 1,234.50 into "1.234.50".
+        /// The result always uses '.' as the decimal separator and no group separator, whatever the
+        /// culture, so 1234.5 gives "1234.50".
         /// </summary>
         public static string ToStringNumber(this object obj, string format = "N2")
         {
             string numero = obj.ToString();
-            return ToNumber(numero).ToString(format).Replace(',', '.');
+            return ToNumber(numero).ToString(format, CultureInfo.InvariantCulture).Replace(",", "");
         }
 
         /// <summary>
-        /// Keeps only digits, the separators and a leading minus, so "EUR -1.5" parses to 15
-        /// because the minus is not first. Every ',' or '.' becomes the culture's currency decimal
-        /// separator, so "1.234,5" yields two separators, fails TryParse and returns 0.
+        /// Keeps only digits, the last separator and a minus before the first digit, so "EUR -1.5"
+        /// parses to -1.5. The last ',' or '.' becomes the culture's currency decimal separator and
+        /// earlier ones group thousands and are dropped, so "1.234,5" gives 1234.5.
         /// </summary>
         public static decimal ToNumber(this string str, bool entero = false)
         {
@@ -197,12 +202,14 @@ namespace GloryBridge
                     // gives 12.
                     if (entero)
                         break;
+                    numero = numero.Replace(NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator, "");
                     numero += NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator;
                 }
             }
             if (str.Length > 0)
             {
-                if (str.Substring(0, 1) == "-")
+                int primerDigito = str.IndexOfAny("0123456789".ToCharArray());
+                if (primerDigito > 0 && str.LastIndexOf('-', primerDigito - 1) >= 0)
                 {
                     numero = "-" + numero;
                 }

@@ -63,14 +63,15 @@ namespace GloryBridge
                 // A part without '=' or with one inside its value is not handled, because only
                 // subpart[1] is read.
                 string[] subpart = part.Split(new char[] { '=' });
-                if (subpart[0].ToUpper() == "INITIAL CATALOG")
+                string clave = subpart[0].Trim().ToUpper();
+                if (clave == "INITIAL CATALOG" || clave == "DATABASE")
                 {
                     if (BaseDeDatos == "")
                     {
                         BaseDeDatos = subpart[1];
                     }
                 }
-                else if (subpart[0].ToUpper() == "DATA SOURCE")
+                else if (clave == "DATA SOURCE" || clave == "SERVER")
                     server = subpart[1];
             }
             return string.Format(conectString, server, BaseDeDatos, userId, PASS);

@@ -41,6 +41,7 @@ namespace GloryBridge.Tests
             string erp = "Data Source=servidor;Initial Catalog=erp;User Id=otro;Password=otra";
             Assert.Equal("Data Source=servidor;Initial Catalog=erp;User Id=u;Password=p", conexion.GenerarConexion(erp, "u", "p"));
             Assert.Equal("Data Source=servidor;Initial Catalog=tpv;User Id=u;Password=p", conexion.GenerarConexion(erp, "u", "p", "tpv"));
+            Assert.Equal("Data Source=servidor;Initial Catalog=erp;User Id=u;Password=p", conexion.GenerarConexion("Server=servidor; Database=erp", "u", "p"));
         }
 
         [Fact]
@@ -67,6 +68,10 @@ namespace GloryBridge.Tests
             Assert.Equal(5, "x".ToInt(5));
             Assert.Equal(12m, "12,99".ToNumber(true));
             Assert.Equal(-3m, "-3".ToNumber());
+            Assert.Equal(1234.5m, "1.234,5".ToNumber());
+            Assert.Equal(-1.5m, "EUR -1.5".ToNumber());
+            Assert.Equal("1234.50", 1234.5m.ToStringNumber());
+            Assert.Equal(2, new System.Collections.Hashtable { { "a", 2 } }.ToDictionary<object>()["a"]);
             Assert.Equal(4m, "nada".ToDecimal(4m));
             Assert.True("Verdadero".ToBoolean());
             Assert.False("falso".ToBoolean(true));
