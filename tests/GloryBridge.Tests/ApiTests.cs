@@ -133,11 +133,27 @@ namespace GloryBridge.Tests
             return resultado;
         }
 
+        /// <summary>
+        /// A charge cancelled by unclaim while the machine waits for cash is followed at once by
+        /// another; the log handler holds the cancelled charge's task once Change has returned.
+        /// </summary>
         [Fact]
         public void AmountDue_cobra_y_da_el_cambio()
         {
+            ICSSingleton.Instance._log = l => { if (l.StartsWith("Respuesta ChangeAsync")) Thread.Sleep(500); };
             HttpStatusCode codigo;
-            JObject resultado = CobroHastaElFinal("amountDue?idTPV=1&idTPVTicket=1&idTicket=7&importe=12.34", out codigo);
+            JObject resultado;
+            try
+            {
+                Json("amountDue?idTPV=1&idTPVTicket=1&idTicket=6&importe=1");
+                Thread.Sleep(200);
+                Json("unclaim?idTPV=1");
+                resultado = CobroHastaElFinal("amountDue?idTPV=1&idTPVTicket=1&idTicket=7&importe=12.34", out codigo);
+            }
+            finally
+            {
+                ICSSingleton.Instance._log = null;
+            }
             Assert.Equal(HttpStatusCode.OK, codigo);
             Assert.True((bool)resultado["ok"]);
             Assert.Equal(20m, (decimal)resultado["importeIntroducido"]);

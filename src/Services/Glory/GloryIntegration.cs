@@ -181,7 +181,10 @@ namespace GloryBridge.Services.Glory
                 // _status.levels, and the returned list is not used here.
                 var currencyDetailList = this.getContenidoCajon();
                 // Reset for each payment. CancelChangeOperation sets it, and the task checks it
-                // after Change returns to skip result handling for a cancelled charge.
+                // after Change returns to skip result handling for a cancelled charge, so the
+                // previous payment's task must end before it is reset.
+                if (this.changeResponse != null)
+                    this.changeResponse.Wait();
                 this.previouslyCancelled = false;
                 this.gloryIsMakingPayment = true;
                 // Converts the request amount to cents for the machine, e.g. an importe of 12.34
@@ -221,7 +224,7 @@ namespace GloryBridge.Services.Glory
                         // statusGlory.
                         resultChange = fccOperator.Change(change);
                         long totalInsertedManually = 0;
-                        getDenom(resultChange.Cash[0].Denomination, ref totalInsertedManually);
+                        _status.levels = getDenom(resultChange.Cash[0].Denomination, ref totalInsertedManually);
                         _status.importe = totalInsertedManually;
 
                         ICSSingleton.Instance.Log("Respuesta ChangeAsync: " + resultChange.ToString());
@@ -281,7 +284,7 @@ namespace GloryBridge.Services.Glory
                         {
 
                             paymentResult.mensajeError = error;
-                            paymentResult.user_message = ("Resultado amountGlory: " + resultado.user_message).ToUtf8();
+                            paymentResult.user_message = ("Resultado amountGlory: " + representStatus).ToUtf8();
                             paymentResult.ok = false;
                             paymentResult.status = _status;
                         }
@@ -854,8 +857,8 @@ namespace GloryBridge.Services.Glory
         }
 
         /// <summary>
-        /// async void, so callers cannot await it or catch its exceptions. _status.Cash is set only
-        /// once the inventory response arrives.
+        /// async void, so callers cannot await it or catch its exceptions, and a failed request is
+        /// logged here. _status.Cash is set only once the inventory response arrives.
         /// </summary>
         public async void UpdateInventory()
         {
@@ -865,7 +868,16 @@ namespace GloryBridge.Services.Glory
                 SeqNo = GetSequenceNumber(),
                 Option = 0
             };
-            var response = await fccOperator.GetInventoryAsync(request);
+            InventoryResponse response;
+            try
+            {
+                response = await fccOperator.GetInventoryAsync(request);
+            }
+            catch (Exception e)
+            {
+                ICSSingleton.Instance.Log("UpdateInventory. Error: " + e.Message);
+                return;
+            }
 
             ICSSingleton.Instance.Log("Respuesta UpdateInventory: " + "IdTransacción: " + response.TransactionId + " - Result: " + response.result + " Status: " + getStatusName(response));
 

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using System.Media;
+using System.Runtime.CompilerServices;
 
 namespace GloryBridge.Services.Glory
 {
@@ -165,7 +166,7 @@ namespace GloryBridge.Services.Glory
             return new Resultado() { mensajeError = "Conexión con Glory OK".ToUtf8(), ok = true, status = res.status };
         }
 
-        private async void getImporteCajonActualizado() {
+        private void getImporteCajonActualizado() {
 
             //Actualizamos el importe total que había en el cajón al inicializar
             CashList cash = gloryInt.getContenidoCajon();
@@ -176,7 +177,9 @@ namespace GloryBridge.Services.Glory
         {
             ICSSingleton.Instance.Log("Glory: amountDueGlory");
 
-            inicializaGlory();
+            Resultado inicio = inicializaGlory();
+            if (!inicio.ok)
+                throw new Exception(inicio.mensajeError);
             string mensajeError = "";
 
             if (Program.Fake)
@@ -212,6 +215,7 @@ namespace GloryBridge.Services.Glory
         /**
          * Indica quién está usando el glory en cada momento, ese TPV únicamente podrá acceder al glory hasta que se desbloquée con unclaim
          */
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public Resultado claim(int idTPV)
         {
             Resultado res = new Resultado();
